@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace DALSARA.Deployment.ConfigurationDocuments
+{
+    /// <summary>
+    /// ValueArray class handles value arrays stored in keys as
+    /// somekey.0, somekey.1, somekey.n
+    /// </summary>
+    public class ValueArray
+    {
+        /// <summary>
+        /// Keys are expected to have the form "ArrayId.N". FillValues compacts them to 0..Count-1,
+        /// so FirstAvailableIndex is the next free slot.
+        /// </summary>
+        private IniFile m_iniFile;
+        private List<string> m_allSectionValues;
+
+        public string[] Values { get; set; }
+        public int FirstAvailableIndex { get; set; }
+        public int HighestIndex { get; set; }
+        public string ArrayId { get; set; }
+        public string Section { get; set; }
+
+        public ValueArray(IniFile iniFile, string section, string arrayId, List<string> values)
+        {
+            m_iniFile = iniFile;
+            m_allSectionValues = values;
+            Section = section;
+            ArrayId = arrayId;
+            // Temporary value; FillValues overwrites it straight away.
+            HighestIndex = 1;
+            FillValues();
+        }
+
+        /// <summary>
+        /// Uses exact, case-sensitive comparison, unlike GetValueIndex, which ignores case.
+        /// AddValue can therefore write a value that differs only in letter case from one already
+        /// present.
+        /// </summary>
+        public bool IsValuePresent(string checkedValue)
+        {
+            foreach (string item in Values)
+            {
+                if (item.Equals(checkedValue))
+                    return true;
+            }
+            return false;
+        }
+
+        public int GetValueIndex(string checkedValue)
+        {
+            for (int i = 0; i < Values.Length; i++)
+            {
+                if (Values[i].ToLower().Equals(checkedValue.ToLower()))
+                    return i;
+            }
+            return -1;
+        }
+
+        public void AddValue(string value)
+        {
+            if (IsValuePresent(value))
+                return;
+            // Values is not refreshed after this write, so a value added here is not found by
+            // IsValuePresent until FillValues runs again.
+            m_iniFile.WriteValue(Section, $"{ArrayId}.{FirstAvailableIndex}", value);
+            FirstAvailableIndex++;
+        }
+
+        public void ModifyValue(string oldValue, string newValue)
+        {
+            int index = GetValueIndex(oldValue);
+            if (index == -1)
+            {
+                // When oldValue is missing, newValue is written to the next free slot, but
+                // FirstAvailableIndex is not advanced, so a following AddValue overwrites that
+                // slot.
+                m_iniFile.WriteValue(Section, $"{ArrayId}.{FirstAvailableIndex}", newValue);
+                return;
+            }
+            m_iniFile.WriteValue(Section, $"{ArrayId}.{index}", newValue);
+        }
+
+        public bool RemoveValue(string value)
+        {
+            int index = GetValueIndex(value);
+            if (index == -1)
+                return false;
+            // A null value deletes the key. FillValues then re-reads the keys and closes the gap.
+            m_iniFile.WriteValue(Section, $"{ArrayId}.{index}", null);
+            FillValues();
+            return true;
+        }
+
+        private void FillValues()
+        {
+            List<string> values = new List<string>();
+            string pattern = $@"{ArrayId}\.\d+";
+            m_allSectionValues = m_iniFile.GetKeyNames(Section);
+            foreach (string item in m_allSectionValues)
+            {
+                // The pattern is not anchored and ArrayId is not escaped, so keys such as
+                // "xArrayId.3" also match, and any '.' or other regex characters inside ArrayId
+                // act as regex syntax.
+                if (Regex.IsMatch(item, pattern))
+                    values.Add(item);
+            }
+            Values = new string[values.Count];
+            for (int i = 0; i < values.Count; i++)
+            {
+                Values[i] = m_iniFile.ReadValue(Section, values[i]);
+                // Renumbers keys to match their position in file order. For example, keys a.0,
+                // a.2, a.5 become a.0, a.1, a.2. Only the first number in the key name is used, so
+                // digits inside ArrayId would be parsed instead of the index.
+                int foundIndex = int.Parse(Regex.Match(values[i], @"\d+").Value);
+                if (foundIndex != i)
+                {
+                    m_iniFile.WriteValue(Section, $"{ArrayId}.{i}", Values[i]);
+                    m_iniFile.WriteValue(Section, $"{ArrayId}.{foundIndex}", null);
+                }
+            }
+            // An empty array gives HighestIndex -1 and FirstAvailableIndex 0.
+            HighestIndex = Values.Length - 1;
+            FirstAvailableIndex = Values.Length;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Xml.Serialization;
+using DALSARA.Deployment.ConfigurationDocuments;
+using DALSARA.Deployment.SimObjects;
+
+namespace DALSARA.Deployment.SimConfigurations
+{
+    /// <summary>
+    /// Unknown is first, so it is the default of an unset state.
+    /// </summary>
+    public enum SimConfigurationState { Unknown, NotPresent, RegistryOnly, FragmentsOnly, Valid }
+}

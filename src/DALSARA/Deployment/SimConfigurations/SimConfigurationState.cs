@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using DALSARA.Deployment.ConfigurationDocuments;
-using DALSARA.Deployment.SimObjects;
 
 namespace DALSARA.Deployment.SimConfigurations
 {

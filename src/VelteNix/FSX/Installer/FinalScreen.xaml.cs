@@ -42,7 +42,7 @@ namespace VelteNix.FSX.Installer
     /// </summary>
     public void SetInstallationFailed()
     {
-      m_textProvider.SetTexBlockContent(tblFinalInfo01, "IDS_FINAL_INFO01_FAILED", m_productName);
+      m_textProvider.SetTexBlockContent(tblFinalInfo01, "IDS_FINAL_INFO01_FAIL", m_productName);
       m_textProvider.SetTexBlockContent(tblFinalInfo02, "");
     }
 

@@ -36,8 +36,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// <summary>
         /// Passing a null key lists all key names in the section, and a null section lists all
         /// section names; the API returns them as a null-separated list. Results longer than the
-        /// 4096-byte buffer are cut off. Bytes are decoded as ASCII, so characters outside ASCII
-        /// are not read back correctly.
+        /// 4096-byte buffer are cut off. Bytes are decoded with the system's ANSI code page, the one
+        /// the private-profile API writes in.
         /// </summary>
         public List<string> ReadValues(string filePath, string section, string key)
         {
@@ -45,7 +45,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             GetPrivateProfileString(section, key, "", buffer, 4096, filePath);
             // Splitting on '\0' leaves empty entries from the unused tail of the buffer; those are
             // dropped below.
-            string[] values = Encoding.ASCII.GetString(buffer, 0, 4096).Trim().Split('\0');
+            string[] values = Encoding.Default.GetString(buffer, 0, 4096).Trim().Split('\0');
             List<string> stringValues = new List<string>();
             foreach (var item in values)
             {

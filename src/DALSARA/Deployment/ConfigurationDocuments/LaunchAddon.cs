@@ -66,11 +66,13 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// <summary>
         /// Reports at most one issue per call, checked in order: empty, invalid, duplicate, clash.
         /// The first match sets IssueTitle and stops, so a duplicate is never also reported as a
-        /// clash. IssueTitle and IssueDescription are only ever set here, never cleared, so a
-        /// second call on a changed list can leave the old issue in place.
+        /// clash. An earlier issue is cleared first, so a second call on a changed list reports
+        /// only what it finds.
         /// </summary>
         public void CheckIssues(List<IDocumentItem> addons)
         {
+            IssueTitle = null;
+            IssueDescription = null;
             //Check emptiness of this addon
             if(IsEmpty())
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace DALSARA.Deployment.ConfigurationDocuments
@@ -101,13 +102,12 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             ScenerySection section = GetScenerySection(title);
             if (section == null)
             {
-                // Index and layer are both one above the current maximum; the maximums are not
-                // raised after the write. For example, with Area.041 as the highest area and 41 as
-                // the highest layer, the new section is Area.042 with Layer 42. A second new title
-                // added through the same instance gets Area.042 again and overwrites the first.
-                string sectionId = $"Area.{(MaxAreaIndex+1).ToString("000")}";
+                // Index and layer are both raised one above the current maximum. For example,
+                // with Area.041 as the highest area and 41 as the highest layer, the new section
+                // is Area.042 with Layer 42, and a second new title gets Area.043 with Layer 43.
+                string sectionId = $"Area.{(++MaxAreaIndex).ToString("000")}";
                 m_iniFile.WriteValue(sectionId, "Title", title);
-                m_iniFile.WriteValue(sectionId, "Layer", (MaxLayerIndex+1).ToString());
+                m_iniFile.WriteValue(sectionId, "Layer", (++MaxLayerIndex).ToString());
                 m_iniFile.WriteValue(sectionId, "Active", "TRUE");
                 m_iniFile.WriteValue(sectionId, "Required", "FALSE");
                 // The section starts active and not required.
@@ -125,9 +125,9 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             ScenerySection section = GetScenerySection(title);
             if (section == null)
                 return false;
-            // Deletes the whole section on disk. Sections is not changed, so this instance still
-            // returns the removed section until it is reloaded.
+            // Deletes the whole section on disk and drops it from Sections.
             m_iniFile.WriteValue(section.SectionDescriptor, null, null);
+            Sections = Sections.Where(item => item != section).ToArray();
             return true;
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 using DALSARA.Deployment.ConfigurationIssues;
 
@@ -18,11 +19,13 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         public bool ToBeDisabled { get; set; }
 
         /// <summary>
-        /// Nothing in this class sets these on the section itself; IsInClashWith sets them on the
-        /// other section instead.
+        /// whether current item has clashing name
         /// </summary>
         public bool HasClashingName { get; private set; }
 
+        /// <summary>
+        /// whether current item has clashing path
+        /// </summary>
         public bool HasClashingPath { get; private set; }
 
         public ConfigFolder FolderOfOrigin { get; set; }
@@ -45,6 +48,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// </summary>
         public void CheckIssues(List<IDocumentItem> addons)
         {
+            IssueTitle = null;
+            IssueDescription = null;
             //Check emptiness of this scenery area
             if (IsEmpty())
             {
@@ -60,8 +65,6 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             }
             //check duplicates
             List<string> duplicates = CheckDuplicates(addons);
-            // CheckDuplicates casts every element of the list to LaunchAddon, so a list that holds
-            // ScenerySection items throws InvalidCastException there.
             if (duplicates != null && duplicates.Count > 0)
             {
                 string duplicatesJoined = string.Join(Environment.NewLine, duplicates);
@@ -190,10 +193,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// </summary>
         private bool IsDuplicateOf(IDocumentItem item)
         {
-            // Unlike LaunchAddon, this does not exclude the same instance, so a section always
-            // matches itself.
             ScenerySection other = item as ScenerySection;
-            if (other == null)
+            if (other == null || other == this)
                 return false;
             return NameMatchesWith(other.Title) && DisabledMatchesWith(other.Active) && PathMatchesWith(other.Local);
         }
@@ -204,11 +205,11 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private List<string> CheckDuplicates(List<IDocumentItem> addons)
         {
             List<string> duplicates = new List<string>();
-            foreach (LaunchAddon item in addons)
+            foreach (ScenerySection item in addons.OfType<ScenerySection>())
             {
-                if (item != null && IsDuplicateOf(item))
+                if (IsDuplicateOf(item))
                 {
-                    duplicates.Add(item.ToString("NameAndFolderType"));
+                    duplicates.Add(item.GetNameAndFolderType());
                 }
             }
             return duplicates;
@@ -220,13 +221,10 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private bool IsInClashWith(IDocumentItem item)
         {
             ScenerySection other = item as ScenerySection;
-            if (other == null)
+            if (other == null || other == this)
                 return false;
-            // Compares the other section's values with this section's own, and stores the result
-            // on the other section. The return value below reads this section's own flags, which
-            // are never set here.
-            other.HasClashingName = NameMatchesWith(other.Title);
-            other.HasClashingPath = PathMatchesWith(other.Local);
+            HasClashingName = NameMatchesWith(other.Title);
+            HasClashingPath = PathMatchesWith(other.Local);
             return !IsDuplicateOf(item) && (HasClashingName || HasClashingPath);
         }
 
@@ -236,16 +234,23 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private List<string> CheckClashes(List<IDocumentItem> addons)
         {
             List<string> clashingItems = new List<string>();
-            foreach (LaunchAddon item in addons)
+            foreach (ScenerySection item in addons.OfType<ScenerySection>())
             {
-                // Uses the duplicate test, not IsInClashWith, so every hit here is also a
-                // duplicate, and CheckIssues has already returned for duplicates before this runs.
-                if (item != null && IsDuplicateOf(item))
+                if (IsInClashWith(item))
                 {
-                    clashingItems.Add(item.ToString("NameAndFolderType"));
+                    clashingItems.Add(item.GetNameAndFolderType());
                 }
             }
             return clashingItems;
+        }
+
+        /// <summary>
+        /// Title and folder type of this section, as LaunchAddon's "NameAndFolderType" format
+        /// gives them.
+        /// </summary>
+        private string GetNameAndFolderType()
+        {
+            return Title + " (" + FolderOfOrigin.DisplayName + ")";
         }
     }
 }

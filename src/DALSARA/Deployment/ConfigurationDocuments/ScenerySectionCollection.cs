@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace DALSARA.Deployment.ConfigurationDocuments
@@ -43,12 +44,11 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             if (section == null)
             {
                 // The new area takes the next index above the highest existing one, padded to
-                // three digits; with a maximum of 41 the new section is "Area.042". Sections is
-                // not updated after the write, so a second call in the same instance reuses that
-                // index and overwrites the first new section.
-                string sectionId = $"Area.{(MaxAreaIndex + 1).ToString("000")}";
+                // three digits; with a maximum of 41 the new section is "Area.042". Both maximums
+                // are raised, so a second call in the same instance gets the next index.
+                string sectionId = $"Area.{(++MaxAreaIndex).ToString("000")}";
                 m_iniFile.WriteValue(sectionId, "Title", title);
-                m_iniFile.WriteValue(sectionId, "Layer", (MaxLayerIndex + 1).ToString());
+                m_iniFile.WriteValue(sectionId, "Layer", (++MaxLayerIndex).ToString());
                 m_iniFile.WriteValue(sectionId, "Active", "TRUE");
                 m_iniFile.WriteValue(sectionId, "Required", "FALSE");
                 m_iniFile.WriteValue(sectionId, "Local", localPath);
@@ -64,9 +64,9 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             ScenerySection section = GetScenerySection(title);
             if (section == null)
                 return false;
-            // A null key deletes the whole section. Sections still holds the removed entry
-            // afterwards.
+            // A null key deletes the whole section; the entry is dropped from Sections too.
             m_iniFile.WriteValue(section.SectionDescriptor, null, null);
+            Sections = Sections.Where(item => item != section).ToArray();
             return true;
         }
 

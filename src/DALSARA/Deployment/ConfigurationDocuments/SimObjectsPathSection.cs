@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace DALSARA.Deployment.ConfigurationDocuments
@@ -183,6 +184,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// <param name="addons"></param>
         public void CheckIssues(List<IDocumentItem> addons)
         {
+            IssueTitle = null;
+            IssueDescription = null;
             //check validity of simconnect package
             if (!IsValid())
             {
@@ -240,10 +243,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             SimObjectContainerPath = iniFile.ReadValue(sectionName, "Path");
             Title = iniFile.ReadValue(sectionName, "Title");
 
-            // These are fixed values and are not read from the file, so a section that is inactive
-            // on disk is still reported as active.
-            Required = "True";
-            Active = "True";
+            Required = iniFile.ReadValue(sectionName, "Required");
+            Active = iniFile.ReadValue(sectionName, "Active");
 
             if (!string.IsNullOrWhiteSpace(simFolder))
             {
@@ -282,8 +283,9 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         /// <returns></returns>
         private bool IsDuplicateOf(IDocumentItem item)
         {
-            // Only other path sections can be duplicates; any other IDocumentItem is ignored.
-            if (!(item is SimObjectsPathSection duplicateSection))
+            // Only other path sections can be duplicates; any other IDocumentItem, and this
+            // section itself, is ignored.
+            if (!(item is SimObjectsPathSection duplicateSection) || duplicateSection == this)
             {
                 return false;
             }
@@ -301,20 +303,12 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         {
             List<string> duplicates = new List<string>();
 
-            // The loop variable casts every item to LaunchAddon, so items of any other type in the
-            // list throw InvalidCastException during the loop.
-            foreach (LaunchAddon section in sections)
+            foreach (SimObjectsPathSection section in sections.OfType<SimObjectsPathSection>())
             {
-                if (section == null)
-                {
-                    //null value found
-                    continue;
-                }
-
                 if (IsDuplicateOf(section))
                 {
-                    //Add to the list
-                    duplicates.Add(section.ToString("NameAndFolderType"));
+                    //Add to the list, as LaunchAddon's "NameAndFolderType" format does
+                    duplicates.Add(section.Title + " (" + section.FolderOfOrigin.DisplayName + ")");
                 }
             }
 

@@ -62,10 +62,10 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         {
             if (IsValuePresent(value))
                 return;
-            // Values is not refreshed after this write, so a value added here is not found by
-            // IsValuePresent until FillValues runs again.
+            // Values and the indexes are re-read after the write, so the value added here is
+            // found by IsValuePresent.
             m_iniFile.WriteValue(Section, $"{ArrayId}.{FirstAvailableIndex}", value);
-            FirstAvailableIndex++;
+            FillValues();
         }
 
         public void ModifyValue(string oldValue, string newValue)
@@ -73,13 +73,13 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             int index = GetValueIndex(oldValue);
             if (index == -1)
             {
-                // When oldValue is missing, newValue is written to the next free slot, but
-                // FirstAvailableIndex is not advanced, so a following AddValue overwrites that
-                // slot.
+                // When oldValue is missing, newValue takes the next free slot.
                 m_iniFile.WriteValue(Section, $"{ArrayId}.{FirstAvailableIndex}", newValue);
+                FillValues();
                 return;
             }
             m_iniFile.WriteValue(Section, $"{ArrayId}.{index}", newValue);
+            FillValues();
         }
 
         public bool RemoveValue(string value)

@@ -485,7 +485,10 @@ namespace DALSARA.Deployment.SimConfigurations
                 {
                     this.SimobjectsConfigFileCollection.Add(configurationDocument);
                     foreach (SimObjectsPathSection section in configurationDocument.Sections)
+                    {
+                        section.FolderOfOrigin = configurationFolder;
                         this.SimobjectsConfigFileCollection.Items.Add((IDocumentItem)section);
+                    }
                 }
             }
         }

@@ -8,6 +8,7 @@ namespace DALSARA.Deployment
     {
         public static void ExtractToDirectory(string zipPath, string extractPath)
         {
+            ZipFile.ExtractToDirectory(zipPath, extractPath);
         }
         /// <summary>
         /// used to write files embedded in the executing assembly

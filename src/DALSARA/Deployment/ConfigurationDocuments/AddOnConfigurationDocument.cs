@@ -24,9 +24,10 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             if (!fileInfo.Exists)
                 return (AddOnConfigurationDocument)null;
             AddOnConfigurationDocument configurationDocument = new AddOnConfigurationDocument();
-            // On failure FileName holds the full path, so callers can still report which file was
-            // bad.
+            // On failure FileName and FullName hold the full path, so callers can still report
+            // which file was bad.
             configurationDocument.FileName = fileName;
+            configurationDocument.FullName = fileName;
             configurationDocument.Folder = folder;
             try
             {

@@ -516,8 +516,7 @@ namespace DALSARA.Deployment.SimConfigurations
         {
             IniFile iniFile = new IniFile(this.SimCfgPath);
             ValueArray valueArray = iniFile.GetValueArray("Main", "SimObjectPaths");
-            // Both lookups match the common simobjects path exactly, case included; productName is
-            // not used.
+            // Matches the common simobjects path exactly, case included; productName is not used.
             string searchTerm = Path.Combine(dalsaraFolderPath, "AirportController", "CommonResources", "Simobjects");
             foreach (string str in valueArray.Values)
             {
@@ -530,10 +529,11 @@ namespace DALSARA.Deployment.SimConfigurations
         {
             IniFile iniFile = new IniFile(this.SceneryCfgPath);
             ScenerySectionCollection scenerySections = iniFile.GetScenerySections();
-            string searchTerm = Path.Combine(dalsaraFolderPath, "AirportController", "CommonResources", "Simobjects");
+            // The installer writes the product's area with the product name as its title and the
+            // scenery folder as Local.
             foreach (ScenerySection section in scenerySections.Sections)
             {
-                if (section.Local.Equals(searchTerm))
+                if (section.Title.Equals(productName))
                     return section.Local;
             }
             return (string)null;

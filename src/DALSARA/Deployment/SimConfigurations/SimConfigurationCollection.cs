@@ -52,7 +52,7 @@ namespace DALSARA.Deployment.SimConfigurations
                 {
                     case "Flight Simulator X":
                         return SimulatorType.FSX;
-                    case "Flight Simulator X: SE":
+                    case "Flight Simulator X - Steam Edition":
                         return SimulatorType.FSX_SE;
                     case "Prepar3D V3":
                         return SimulatorType.P3Dv3;

@@ -615,7 +615,7 @@ namespace VelteNix.FSX.Installer
             if (simConfig.ExeXml != null)
             {
                 folder = simConfig.ExeXml.Folder;
-                FileInfo fi = new FileInfo(simConfig.ExeXml.Folder.FullPath);
+                FileInfo fi = new FileInfo(simConfig.ExeXml.FullName);
 
                 if (fi.Exists)
                 {
@@ -625,7 +625,7 @@ namespace VelteNix.FSX.Installer
                     //Load existing exe.xml document from the existing configfolder
                     try
                     {
-                        launchDoc = SimLaunchDocument.Deserialize(simConfig.ExeXml.Folder.FullPath);
+                        launchDoc = SimLaunchDocument.Deserialize(simConfig.ExeXml.FullName);
                     }
                     catch
                     {

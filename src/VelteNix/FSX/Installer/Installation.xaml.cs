@@ -106,10 +106,17 @@ namespace VelteNix.FSX.Installer
 
 
     /// <summary>
-    /// The wizard always moves on, even after a failure; the error is only written to the log.
+    /// Whether the last installation work ended with an error.
+    /// </summary>
+    public bool InstallationFailed { get; private set; }
+
+    /// <summary>
+    /// The wizard always moves on; a failure is written to the log and kept in InstallationFailed,
+    /// so the final step reports it.
     /// </summary>
     protected void OnRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
+      InstallationFailed = e.Error != null;
       if (e.Error != null)
       {
         WriteToLog("OnDoWork failed!" + Environment.NewLine + e.Error.Message);
@@ -250,7 +257,7 @@ namespace VelteNix.FSX.Installer
       WriteToLog("Uninstall entry writen");
 
       // Finalize data for AFCAD - the correct AFCAD has to be named with extension .BGL - all others extension has to be .DIS, user defined via GUI
-      SetRequestedAfcadFile(m_sceneryConfiguration.AirportFacilityCustomization, _dalsaraBinariesFolderPath);
+      SetRequestedAfcadFile(m_sceneryConfiguration.AirportFacilityCustomization, _sceneryFolderPath);
     }
 
 

@@ -325,6 +325,11 @@ namespace VelteNix.FSX.Installer
                 case ProgressStep.INSTALLATION:
                     OnLoggingRequested("Installation Next button clicked");
                     usrActiveControl.Content = _finalScreen;
+                    if (_installation.InstallationFailed)
+                    {
+                        _finalScreen.SetInstallationFailed();
+                        break;
+                    }
 
                     // Save the install in the registry
                     var registryManager = new VelteNix.CommonConfigurationDocuments.RootRegistryContainer(true);

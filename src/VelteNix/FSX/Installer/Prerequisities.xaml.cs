@@ -593,7 +593,7 @@ namespace VelteNix.FSX.Installer
             switch (ApcConfig.SimulatorType) {
                 case "Flight Simulator X":
                     return SimulatorType.FSX;
-                case "Flight Simulator X: SE":
+                case "Flight Simulator X - Steam Edition":
                     return SimulatorType.FSX_SE;
                 case "Prepar3D V3":
                     return SimulatorType.P3Dv3;

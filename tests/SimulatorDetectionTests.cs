@@ -1,0 +1,77 @@
+using System.IO;
+using DALSARA.Deployment.SimConfigurations;
+using Xunit;
+
+namespace VelteNix.Installer.Tests
+{
+    /// <summary>
+    /// Jobs 1 and 2: simulator detection and its diagnostic report.
+    /// </summary>
+    public class SimulatorDetectionTests
+    {
+        private static TestSimulator FsxWithConfigFiles()
+        {
+            TestSimulator sim = TestSimulator.Fsx();
+            sim.WriteConfig("fsx.cfg", "[Main]\nUser Objects=Airplane\n");
+            sim.WriteConfig("scenery.cfg", "[Area.001]\nTitle=Default Terrain\nLocal=Scenery\\World\nLayer=1\nActive=TRUE\n");
+            return sim;
+        }
+
+        [Fact]
+        public void FsxIsFoundFromItsRegistryPathAndConfigFolder()
+        {
+            using (TestSimulator sim = FsxWithConfigFiles())
+            {
+                var sims = new SimConfigurationCollection();
+
+                Assert.Equal(SimConfigurationState.Valid, sims.FsxConfig.State);
+                Assert.Equal(sim.InstallFolder, sims.FsxConfig.SimInstallationFolder);
+                Assert.Equal(Path.Combine(sim.ConfigFolder, "fsx.cfg"), sims.FsxConfig.SimCfgPath);
+                Assert.Same(sims.FsxConfig, sims.GetSimConfiguration(SimulatorType.FSX));
+                Assert.Same(sims.FsxConfig, sims.GetSimConfiguration(SimulatorType.UNKNOWN));
+                Assert.Same(sims.FsxConfig, sims.GetSimConfiguration(sim.InstallFolder.ToUpper()));
+                // FSX SE shares the config folder but has no registry record
+                Assert.Equal(SimConfigurationState.FragmentsOnly, sims.FsxSEConfig.State);
+                Assert.True(sims.FsxSEConfig.IsPresent);
+                Assert.False(sims.P3dv4Config.IsPresent);
+                Assert.Equal(SimConfigurationState.NotPresent, sims.P3dv4Config.State);
+                Assert.Equal(SimulatorType.FSX_SE, sims.GetSimulatorType(sims.FsxSEConfig.DisplayName));
+                Assert.Equal(SimulatorType.P3Dv5, sims.GetSimulatorType(sims.P3dv5Config.DisplayName));
+            }
+        }
+
+        [Fact]
+        public void RegistryRecordAloneIsNotAValidSimulator()
+        {
+            using (TestSimulator sim = TestSimulator.Fsx())
+            {
+                Directory.Delete(sim.ConfigFolder);
+
+                var sims = new SimConfigurationCollection();
+
+                Assert.Equal(SimConfigurationState.RegistryOnly, sims.FsxConfig.State);
+                Assert.Null(sims.GetSimConfiguration(SimulatorType.UNKNOWN));
+                Assert.Null(sims.GetSimConfiguration(sim.InstallFolder));
+            }
+        }
+
+        [Fact]
+        public void ReportListsTheFoldersAndFilesOfAPresentSimulatorOnly()
+        {
+            using (TestSimulator sim = FsxWithConfigFiles())
+            {
+                var sims = new SimConfigurationCollection();
+
+                string report = sims.FsxConfig.ToString();
+                Assert.Contains("'FSX' simulator is present and its configuration is valid.", report);
+                Assert.Contains("'" + sim.InstallFolder + "'", report);
+                Assert.Contains("[LocalAppDataFolder]: " + sim.ConfigFolder, report);
+                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "scenery.cfg"), report);
+                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "fsx.cfg"), report);
+                string absent = sims.P3dv4Config.ToString();
+                Assert.Contains("'P3Dv4' simulator is not present.", absent);
+                Assert.DoesNotContain("Configuration folders", absent);
+            }
+        }
+    }
+}

@@ -1,4 +1,7 @@
+using System;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using DALSARA.Deployment.SimConfigurations;
 using Xunit;
 
@@ -71,6 +74,26 @@ namespace VelteNix.Installer.Tests
                 string absent = sims.P3dv4Config.ToString();
                 Assert.Contains("'P3Dv4' simulator is not present.", absent);
                 Assert.DoesNotContain("Configuration folders", absent);
+
+                string currentFolder = Environment.CurrentDirectory;
+                try
+                {
+                    // the Windows report folder becomes a relative one here
+                    Environment.CurrentDirectory = sim.Root.Path;
+                    sims.WriteLog();
+                }
+                catch (Win32Exception)
+                {
+                    // the report is opened in the default viewer last, and there may be none here
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = currentFolder;
+                }
+                string log = File.ReadAllText(Directory.GetFiles(sim.Root.Path, "DiagnosticLog.txt", SearchOption.AllDirectories).Single());
+                Assert.Contains(report, log);
+                Assert.Contains(absent, log);
+                Assert.DoesNotContain("'FSX_SE'", log);
             }
         }
     }

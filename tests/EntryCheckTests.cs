@@ -31,12 +31,17 @@ namespace VelteNix.Installer.Tests
             Assert.Equal("Clashing addon!", clash.IssueTitle);
             Assert.Contains("Tool (Roaming AppData)", clash.IssueDescription);
             Assert.Null(fine.IssueTitle);
+            Assert.Equal(new[] { empty }, documents.EmptyItems);
+            Assert.Equal(new[] { invalid }, documents.InvalidItems);
+            Assert.Equal(new[] { sameTool }, documents.DuplicateItems[tool]);
+            Assert.Equal(new[] { clash }, documents.ClashingItems.Keys);
 
             documents.Items.Remove(sameTool);
             documents.Items.Remove(clash);
             documents.Evaluate();
             Assert.Null(tool.IssueTitle);
             Assert.Null(tool.IssueDescription);
+            Assert.Empty(documents.DuplicateItems);
         }
 
         [Fact]
@@ -52,9 +57,6 @@ namespace VelteNix.Installer.Tests
                 Directory.CreateDirectory(Path.Combine(sim.InstallFolder, "SimObjects", "A"));
                 Directory.CreateDirectory(Path.Combine(sim.InstallFolder, "SimObjects", "B"));
                 SimConfiguration fsx = new SimConfigurationCollection().FsxConfig;
-
-                fsx.SceneryConfigFileCollection.Evaluate();
-                fsx.SimobjectsConfigFileCollection.Evaluate();
 
                 ScenerySection[] areas = fsx.SceneryCfgFile.Sections;
                 Assert.Equal(new[] { "Duplicate addon!", "Duplicate addon!", "Clashing addon!", null }, areas.Select(a => a.IssueTitle));

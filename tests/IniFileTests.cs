@@ -77,6 +77,7 @@ namespace VelteNix.Installer.Tests
                 areas.UpdateScenerySection("Default Terrain", "Scenery\\World2");
                 Assert.True(areas.RemoveScenerySection("Old"));
                 areas.UpdateScenerySection("Old", "new");
+                areas.UpdateScenerySection("Second", "/scenery/second2");
 
                 ScenerySection[] reread = ini.GetScenerySections().Sections;
                 Assert.Equal(new[] { "Default Terrain", "Mega Airport Prague", "Second", "Old" }, reread.Select(s => s.Title));
@@ -85,6 +86,7 @@ namespace VelteNix.Installer.Tests
                 Assert.Equal("Scenery\\World2", reread[0].Local);
                 Assert.Equal("TRUE", reread[0].Required);
                 Assert.Equal(new[] { "TRUE", "FALSE", "/scenery/prague" }, new[] { reread[1].Active, reread[1].Required, reread[1].Local });
+                Assert.Equal("/scenery/second2", reread[2].Local);
                 Assert.False(ini.GetScenerySections().RemoveScenerySection("Missing"));
 
                 // the same rules through the document that detection reads
@@ -94,10 +96,13 @@ namespace VelteNix.Installer.Tests
                 Assert.True(document.RemoveScenerySection("Second"));
                 Assert.False(document.RemoveScenerySection("Second"));
                 document.UpdateScenerySection("Second", "/second2");
+                document.UpdateScenerySection("Third", "/third2");
+                Assert.True(document.RemoveScenerySection("Fourth"));
                 reread = ini.GetScenerySections().Sections;
-                Assert.Equal(new[] { "Area.001", "Area.003", "Area.005", "Area.006", "Area.007", "Area.008" }, reread.Select(s => s.SectionDescriptor));
-                Assert.Equal(new[] { "Third", "Fourth", "Second" }, reread.Skip(3).Select(s => s.Title));
-                Assert.Equal("/second2", reread[5].Local);
+                Assert.Equal(new[] { "Area.001", "Area.003", "Area.005", "Area.006", "Area.008" }, reread.Select(s => s.SectionDescriptor));
+                Assert.Equal(new[] { "Third", "Second" }, reread.Skip(3).Select(s => s.Title));
+                Assert.Equal("/third2", reread[3].Local);
+                Assert.Equal("/second2", reread[4].Local);
             }
         }
 
@@ -113,6 +118,7 @@ namespace VelteNix.Installer.Tests
                 entries.CreatePathSection("Mega Airport Prague Simobjects", "/prague/Simobjects");
                 entries.CreatePathSection("Again", "SimObjects\\Airplanes");
                 entries.CreatePathSection("APC Common Simobjects", "/apc/Simobjects");
+                entries.CreatePathSection("APC Common Simobjects", "/apc/Simobjects");
 
                 SimObjectsPathSection[] reread = ini.GetSimObjectPathSections().Sections;
                 Assert.Equal(new[] { "Default Airplanes", "Mega Airport Prague Simobjects", "APC Common Simobjects" }, reread.Select(s => s.Title));
@@ -126,6 +132,7 @@ namespace VelteNix.Installer.Tests
                 Assert.Equal("/sim/SimObjects\\Airplanes", document.Sections[0].AbsolutePath);
                 document.UpdatePathSection("/third");
                 document.UpdatePathSection("SimObjects\\Airplanes");
+                document.UpdatePathSection("/third");
                 Assert.Equal(new[] { "Entry.0", "Entry.2", "Entry.3" }, ini.GetSectionNames());
                 Assert.Equal("/third", ini.ReadValue("Entry.3", "Path"));
             }

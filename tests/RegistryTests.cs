@@ -19,7 +19,9 @@ namespace VelteNix.Installer.Tests
             string createdKey = TestSimulator.FirstMissingKey(@"SOFTWARE\DALSARA");
             try
             {
-                new RootRegistryContainer(true).SetProduct("test airport", "prepar3d v4", "/sim", "/scenery", "/apc", "", "pilot@example.com", "AB+CD", true);
+                var recorder = new RootRegistryContainer(true);
+                recorder.SetProduct("test airport", "prepar3d v4", "/sim", "/scenery", "/apc", "", "pilot@example.com", "AB+CD", true);
+                Assert.Equal(new KeyValuePair<string, string>("pilot@example.com", "AB+CD"), recorder.GetCredentials("test airport"));
 
                 var root = new RootRegistryContainer(false);
                 Assert.Equal(new KeyValuePair<string, string>("pilot@example.com", "AB+CD"), root.GetCredentials("test airport"));

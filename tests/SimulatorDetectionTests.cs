@@ -63,14 +63,18 @@ namespace VelteNix.Installer.Tests
         {
             using (TestSimulator sim = FsxWithConfigFiles())
             {
+                string exeXml = sim.WriteConfig("exe.xml", "<SimBase.Document Type=\"Launch\" version=\"1,0\"><Filename>exe.xml</Filename>"
+                    + "<Launch.Addon><Name>Tool</Name><Path>tool.exe</Path></Launch.Addon></SimBase.Document>");
                 var sims = new SimConfigurationCollection();
+                string valid = Environment.NewLine + "All configuration items are valid.", issues = Environment.NewLine + "Some issues found!";
 
                 string report = sims.FsxConfig.ToString();
                 Assert.Contains("'FSX' simulator is present and its configuration is valid.", report);
                 Assert.Contains("'" + sim.InstallFolder + "'", report);
                 Assert.Contains("[LocalAppDataFolder]: " + sim.ConfigFolder, report);
-                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "scenery.cfg"), report);
-                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "fsx.cfg"), report);
+                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "scenery.cfg") + valid, report);
+                Assert.Contains("[LocalAppDataFolder]: " + Path.Combine(sim.ConfigFolder, "fsx.cfg") + valid, report);
+                Assert.Contains("[LocalAppDataFolder]: " + exeXml + valid, report);
                 string absent = sims.P3dv4Config.ToString();
                 Assert.Contains("'P3Dv4' simulator is not present.", absent);
                 Assert.DoesNotContain("Configuration folders", absent);
@@ -94,6 +98,13 @@ namespace VelteNix.Installer.Tests
                 Assert.Contains(report, log);
                 Assert.Contains(absent, log);
                 Assert.DoesNotContain("'FSX_SE'", log);
+
+                string sceneryCfg = sim.WriteConfig("scenery.cfg", "[Area.001]\nTitle=Twice\nLocal=a\n\n[Area.002]\nTitle=Twice\nLocal=a\n");
+                sim.WriteConfig("exe.xml", "<SimBase.Document Type=\"Launch\" version=\"1,0\"><Launch.Addon><Name>No path</Name></Launch.Addon></SimBase.Document>");
+                report = new SimConfigurationCollection().FsxConfig.ToString();
+                Assert.Contains(sceneryCfg + issues, report);
+                Assert.Contains(exeXml + issues, report);
+                Assert.Contains(Path.Combine(sim.ConfigFolder, "fsx.cfg") + valid, report);
             }
         }
     }

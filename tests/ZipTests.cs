@@ -50,6 +50,7 @@ namespace VelteNix.Installer.Tests
                     archive.CreateEntry("folder/");
                     using (var writer = new StreamWriter(archive.CreateEntry("folder/a.txt").Open()))
                         writer.Write("new");
+                    archive.CreateEntry("unlisted/b.txt");
                 }
                 string target = temp.Combine("target");
                 temp.Write(Path.Combine("target", "folder", "a.txt"), "old");
@@ -61,6 +62,7 @@ namespace VelteNix.Installer.Tests
                 }
 
                 Assert.Equal("new", File.ReadAllText(Path.Combine(target, "folder", "a.txt")));
+                Assert.True(File.Exists(Path.Combine(target, "unlisted", "b.txt")));
                 using (ZipArchive archive = ZipFile.Open(temp.Combine("evil.zip"), ZipArchiveMode.Create))
                     archive.CreateEntry("../outside.txt");
                 using (ZipArchive archive = ZipFile.OpenRead(temp.Combine("evil.zip")))

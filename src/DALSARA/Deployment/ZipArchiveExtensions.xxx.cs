@@ -26,6 +26,7 @@ namespace DALSARA.Deployment
                     Directory.CreateDirectory(System.IO.Path.GetDirectoryName(completeFileName));
                     continue;
                 }
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(completeFileName));
                 file.ExtractToFile(completeFileName, true);
             }
         }

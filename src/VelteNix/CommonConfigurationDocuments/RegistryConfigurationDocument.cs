@@ -65,6 +65,7 @@ namespace VelteNix.CommonConfigurationDocuments
             if (product == null)
             {
                 product = ProductRegistryContainer.CreateProduct(Key, productName, isAirportControllerControlled);
+                Products.Add(product);
             }
             product.SetCredentials(userId,serial);
             product.SetSimulatorRegistryContainer(product.Key, simName, simulatorFolderPath, productPath, airportControllerFolderPath, simObjectsCfgFolderPath);

@@ -79,13 +79,31 @@ namespace DALSARA.Deployment.ConfigurationDocuments
 
         /// <summary>
         /// Each item compares itself against the whole list, including itself; the item classes
-        /// skip self-comparison.
+        /// skip self-comparison. Each item with an issue is then filed by the kind of its issue.
         /// </summary>
         public void Evaluate()
         {
+            InvalidItems = new HashSet<IDocumentItem>();
+            EmptyItems = new HashSet<IDocumentItem>();
+            ClashingItems = new Dictionary<IDocumentItem, List<IDocumentItem>>();
+            DuplicateItems = new Dictionary<IDocumentItem, List<IDocumentItem>>();
             foreach(var item in Items)
             {
                 item.CheckIssues(Items);
+            }
+            foreach (var item in Items)
+            {
+                if (item.IssueTitle == null)
+                    continue;
+                List<IDocumentItem> others = Items.FindAll(other => other != item && other.IssueTitle == item.IssueTitle);
+                if (item.IssueTitle.EndsWith("empty!"))
+                    EmptyItems.Add(item);
+                else if (item.IssueTitle.EndsWith("invalid!"))
+                    InvalidItems.Add(item);
+                else if (item.IssueTitle == "Duplicate addon!")
+                    DuplicateItems[item] = others;
+                else if (item.IssueTitle == "Clashing addon!")
+                    ClashingItems[item] = others;
             }
         }
 

@@ -112,6 +112,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
                 m_iniFile.WriteValue(sectionId, "Required", "FALSE");
                 // The section starts active and not required.
                 m_iniFile.WriteValue(sectionId, "Local", localPath);
+                Sections = Sections.Concat(new[] { new ScenerySection(m_iniFile, sectionId) }).ToArray();
             }
             else
             {

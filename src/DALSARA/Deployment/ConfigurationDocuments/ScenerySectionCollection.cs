@@ -52,6 +52,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
                 m_iniFile.WriteValue(sectionId, "Active", "TRUE");
                 m_iniFile.WriteValue(sectionId, "Required", "FALSE");
                 m_iniFile.WriteValue(sectionId, "Local", localPath);
+                Sections = Sections.Concat(new[] { new ScenerySection(m_iniFile, sectionId) }).ToArray();
             }
             else
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 
 namespace DALSARA.Deployment.ConfigurationDocuments
@@ -13,6 +14,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
     public class SimObjectsConfigurationDocument : ConfigurationDocument
     {
         private IniFile m_iniFile;
+        private string m_simFolder;
 
         public SimObjectsPathSection[] Sections { get; set; }
         public int MaxIndex { get; set; }
@@ -25,6 +27,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             {
                 FullName = filePath;
                 Folder = folder;
+                m_simFolder = simFolder;
                 m_iniFile = new IniFile(filePath);
                 List<string> allSections = m_iniFile.GetSectionNames();
                 List<SimObjectsPathSection> pathSections = new List<SimObjectsPathSection>();
@@ -67,11 +70,12 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             if (section != null)
                 return;
             // MaxIndex is raised before the write, so repeated calls in one instance get new
-            // indices. Sections is not updated, so adding the same path twice creates two entries.
+            // indices.
             // Entries are written without zero padding, for example "Entry.7".
             MaxIndex++;
             string sectionIndex = $"Entry.{MaxIndex }" ;
             m_iniFile.WriteValue(sectionIndex, "Path", path);
+            Sections = Sections.Concat(new[] { new SimObjectsPathSection(m_simFolder, m_iniFile, sectionIndex) }).ToArray();
         }
 
         private SimObjectsPathSection GetScenerySection(string path)

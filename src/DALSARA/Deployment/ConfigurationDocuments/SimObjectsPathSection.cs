@@ -28,9 +28,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
 
             //get all sections
             List<string> sectionNames = _iniFile.GetSectionNames();
-            // Sections is a snapshot taken at construction; sections created or removed later are
-            // not reflected in it, so lookups only see the entries that existed when the
-            // collection was built.
+            // Sections created later are added to it; sections removed later stay in it.
             List<SimObjectsPathSection> sections = new List<SimObjectsPathSection>();
             foreach (string sectionName in sectionNames)
             {
@@ -74,13 +72,13 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             MaxIndex++;
 
             // Because the name is derived from MaxIndex and not from Sections, two calls in a row
-            // still get distinct indexes (for example Entry.8 then Entry.9), even though the
-            // second call cannot find the first in Sections.
+            // get distinct indexes (for example Entry.8 then Entry.9).
             string sectionName = string.Format("Entry.{0}", MaxIndex);
             _iniFile.WriteValue(sectionName, "Title", title);
             _iniFile.WriteValue(sectionName, "Path", path);
             _iniFile.WriteValue(sectionName, "Required", "True");
             _iniFile.WriteValue(sectionName, "Active", "True");
+            Sections = Sections.Concat(new[] { new SimObjectsPathSection(_iniFile, sectionName) }).ToArray();
         }
 
         /// <summary>

@@ -412,6 +412,9 @@ namespace DALSARA.Deployment.SimConfigurations
                 if (configurationDocument != null)
                     this.SimConfigFileCollection.Add(configurationDocument);
             }
+            // An empty collection is left not valid, so a registry record alone stays RegistryOnly.
+            if (this.SimConfigFileCollection.Count > 0)
+                this.SimConfigFileCollection.Evaluate();
         }
         private void FindApplicationConfigurationFiles()
         {
@@ -474,6 +477,8 @@ namespace DALSARA.Deployment.SimConfigurations
                     }
                 }
             }
+            if (this.SceneryConfigFileCollection.Count > 0)
+                this.SceneryConfigFileCollection.Evaluate();
         }
         private void FindSimObjectConfigFiles(string simFolder)
         {
@@ -491,6 +496,8 @@ namespace DALSARA.Deployment.SimConfigurations
                     }
                 }
             }
+            if (this.SimobjectsConfigFileCollection.Count > 0)
+                this.SimobjectsConfigFileCollection.Evaluate();
         }
         private void FindSimObjects(SimObjectsPathSection section)
         {

@@ -60,6 +60,10 @@ namespace VelteNix.Installer.Tests
                 ValueArray reread = ini.GetValueArray("Main", "SimObjectPaths");
                 Assert.Equal(new[] { "a2", "c", "d", "e" }, reread.Values.OrderBy(v => v));
                 Assert.Equal(Enumerable.Range(0, 4).Select(i => "SimObjectPaths." + i), ini.GetKeyNames("Main").Where(k => k != "Other").OrderBy(k => k));
+
+                var unordered = new IniFile(temp.Write("unordered.cfg", "[Main]\nSimObjectPaths.0=Airplanes\nSimObjectPaths.2=Boats\nSimObjectPaths.1=Rotorcraft\n"));
+                Assert.Equal(new[] { "Airplanes", "Boats", "Rotorcraft" }, unordered.GetValueArray("Main", "SimObjectPaths").Values);
+                Assert.Equal(new[] { "Airplanes", "Boats", "Rotorcraft" }, Enumerable.Range(0, 3).Select(i => unordered.ReadValue("Main", "SimObjectPaths." + i)));
             }
         }
 

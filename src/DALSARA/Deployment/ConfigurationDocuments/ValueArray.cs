@@ -108,18 +108,24 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             }
             Values = new string[values.Count];
             for (int i = 0; i < values.Count; i++)
-            {
                 Values[i] = m_iniFile.ReadValue(Section, values[i]);
-                // Renumbers keys to match their position in file order. For example, keys a.0,
-                // a.2, a.5 become a.0, a.1, a.2. Only the first number in the key name is used, so
-                // digits inside ArrayId would be parsed instead of the index.
+            // Renumbers keys to match their position in file order. For example, keys a.0,
+            // a.2, a.5 become a.0, a.1, a.2. All values are read and the out-of-place keys are
+            // deleted before any key is written, so no value is overwritten before it is read. Only
+            // the first number in the key name is used, so digits inside ArrayId would be parsed
+            // instead of the index.
+            List<int> moved = new List<int>();
+            for (int i = 0; i < values.Count; i++)
+            {
                 int foundIndex = int.Parse(Regex.Match(values[i], @"\d+").Value);
                 if (foundIndex != i)
                 {
-                    m_iniFile.WriteValue(Section, $"{ArrayId}.{i}", Values[i]);
                     m_iniFile.WriteValue(Section, $"{ArrayId}.{foundIndex}", null);
+                    moved.Add(i);
                 }
             }
+            foreach (int i in moved)
+                m_iniFile.WriteValue(Section, $"{ArrayId}.{i}", Values[i]);
             // An empty array gives HighestIndex -1 and FirstAvailableIndex 0.
             HighestIndex = Values.Length - 1;
             FirstAvailableIndex = Values.Length;

@@ -64,6 +64,12 @@ namespace VelteNix.Installer.Tests
                 var unordered = new IniFile(temp.Write("unordered.cfg", "[Main]\nSimObjectPaths.0=Airplanes\nSimObjectPaths.2=Boats\nSimObjectPaths.1=Rotorcraft\n"));
                 Assert.Equal(new[] { "Airplanes", "Boats", "Rotorcraft" }, unordered.GetValueArray("Main", "SimObjectPaths").Values);
                 Assert.Equal(new[] { "Airplanes", "Boats", "Rotorcraft" }, Enumerable.Range(0, 3).Select(i => unordered.ReadValue("Main", "SimObjectPaths." + i)));
+
+                // another array's keys stay out, and a digit in the id is not taken for the index
+                var mixed = new IniFile(temp.Write("mixed.cfg", "[Main]\nOldSimObjectPaths.5=old\nPath2.0=a\nPath2.1=b\nPath2.2=c\n"));
+                Assert.Equal(new[] { "a", "b", "c" }, mixed.GetValueArray("Main", "Path2").Values);
+                Assert.Empty(mixed.GetValueArray("Main", "SimObjectPaths").Values);
+                Assert.Equal(new[] { "OldSimObjectPaths.5", "Path2.0", "Path2.1", "Path2.2" }, mixed.GetKeyNames("Main"));
             }
         }
 

@@ -309,13 +309,16 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             LaunchAddon other = item as LaunchAddon;
             if (other == null || other == this)
                 return false;
-            // These flags are overwritten on every comparison, so after the loop they hold the
-            // result for the last item compared, not whether any item clashed.
-            HasClashingName = NameMatchesWith(other.Name);
-            HasClashingPath = PathMatchesWith(other.Path);
+            bool clashingName = NameMatchesWith(other.Name);
+            bool clashingPath = PathMatchesWith(other.Path);
             // Items that are exact duplicates are left out here because CheckDuplicates reports
             // them.
-            return !IsDuplicateOf(item) && (HasClashingName || HasClashingPath);
+            bool isInClash = !IsDuplicateOf(item) && (clashingName || clashingPath);
+            // CheckClashes clears these flags first, so after its loop they tell whether any item
+            // clashed by name or by path.
+            HasClashingName |= isInClash && clashingName;
+            HasClashingPath |= isInClash && clashingPath;
+            return isInClash;
         }
 
         /// <summary>
@@ -324,6 +327,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private List<string> CheckClashes(List<IDocumentItem> addons)
         {
             List<string> clashingItems = new List<string>();
+            HasClashingName = false;
+            HasClashingPath = false;
             foreach (LaunchAddon item in addons)
             {
                 if (item != null && IsInClashWith(item))

@@ -223,9 +223,14 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             ScenerySection other = item as ScenerySection;
             if (other == null || other == this)
                 return false;
-            HasClashingName = NameMatchesWith(other.Title);
-            HasClashingPath = PathMatchesWith(other.Local);
-            return !IsDuplicateOf(item) && (HasClashingName || HasClashingPath);
+            bool clashingName = NameMatchesWith(other.Title);
+            bool clashingPath = PathMatchesWith(other.Local);
+            bool isInClash = !IsDuplicateOf(item) && (clashingName || clashingPath);
+            // CheckClashes clears these flags first, so after its loop they tell whether any item
+            // clashed by name or by path.
+            HasClashingName |= isInClash && clashingName;
+            HasClashingPath |= isInClash && clashingPath;
+            return isInClash;
         }
 
         /// <summary>
@@ -234,6 +239,8 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private List<string> CheckClashes(List<IDocumentItem> addons)
         {
             List<string> clashingItems = new List<string>();
+            HasClashingName = false;
+            HasClashingPath = false;
             foreach (ScenerySection item in addons.OfType<ScenerySection>())
             {
                 if (IsInClashWith(item))

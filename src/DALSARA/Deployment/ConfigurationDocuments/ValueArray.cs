@@ -34,15 +34,14 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         }
 
         /// <summary>
-        /// Uses exact, case-sensitive comparison, unlike GetValueIndex, which ignores case.
-        /// AddValue can therefore write a value that differs only in letter case from one already
-        /// present.
+        /// Ignores case, as GetValueIndex does, so AddValue does not write a value that differs
+        /// only in letter case from one already present.
         /// </summary>
         public bool IsValuePresent(string checkedValue)
         {
             foreach (string item in Values)
             {
-                if (item.Equals(checkedValue))
+                if (item.ToLower().Equals(checkedValue.ToLower()))
                     return true;
             }
             return false;
@@ -96,13 +95,12 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         private void FillValues()
         {
             List<string> values = new List<string>();
-            string pattern = $@"{ArrayId}\.\d+";
+            string pattern = $@"^{Regex.Escape(ArrayId)}\.\d+$";
             m_allSectionValues = m_iniFile.GetKeyNames(Section);
             foreach (string item in m_allSectionValues)
             {
-                // The pattern is not anchored and ArrayId is not escaped, so keys such as
-                // "xArrayId.3" also match, and any '.' or other regex characters inside ArrayId
-                // act as regex syntax.
+                // Only whole "ArrayId.N" keys match, so keys of another array such as
+                // "xArrayId.3" are left alone.
                 if (Regex.IsMatch(item, pattern))
                     values.Add(item);
             }
@@ -111,13 +109,12 @@ namespace DALSARA.Deployment.ConfigurationDocuments
                 Values[i] = m_iniFile.ReadValue(Section, values[i]);
             // Renumbers keys to match their position in file order. For example, keys a.0,
             // a.2, a.5 become a.0, a.1, a.2. All values are read and the out-of-place keys are
-            // deleted before any key is written, so no value is overwritten before it is read. Only
-            // the first number in the key name is used, so digits inside ArrayId would be parsed
-            // instead of the index.
+            // deleted before any key is written, so no value is overwritten before it is read. The
+            // index is the number after "ArrayId.", so digits inside ArrayId are not taken for it.
             List<int> moved = new List<int>();
             for (int i = 0; i < values.Count; i++)
             {
-                int foundIndex = int.Parse(Regex.Match(values[i], @"\d+").Value);
+                int foundIndex = int.Parse(values[i].Substring(ArrayId.Length + 1));
                 if (foundIndex != i)
                 {
                     m_iniFile.WriteValue(Section, $"{ArrayId}.{foundIndex}", null);

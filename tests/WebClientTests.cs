@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using ApcStandIn;
+using DALSARA.Deployment;
 using Xunit;
 using WebClient = DALSARA.Deployment.WebClient;
 
@@ -60,6 +63,34 @@ namespace VelteNix.Installer.Tests
                     server.Stop();
                     Environment.SetEnvironmentVariable("http_proxy", null);
                 }
+            }
+        }
+
+        [Fact]
+        public async Task ContentCopyThatBreaksOffFails()
+        {
+            using (var temp = new TempFolder())
+            {
+                await Assert.ThrowsAsync<HttpRequestException>(() => new BrokenContent().ReadAsFileAsync(temp.Combine("part.zip"), true));
+                Assert.Equal(10, new FileInfo(temp.Combine("part.zip")).Length);
+            }
+        }
+
+        /// <summary>
+        /// Content whose connection is lost after the first ten bytes.
+        /// </summary>
+        private sealed class BrokenContent : HttpContent
+        {
+            protected override async Task SerializeToStreamAsync(Stream stream, TransportContext context)
+            {
+                await stream.WriteAsync(new byte[10], 0, 10);
+                throw new IOException("The connection was closed.");
+            }
+
+            protected override bool TryComputeLength(out long length)
+            {
+                length = 100;
+                return true;
             }
         }
     }

@@ -34,7 +34,8 @@ namespace DALSARA.Deployment
             try
             {
                 fileStream = new System.IO.FileStream(pathname, System.IO.FileMode.Create, System.IO.FileAccess.Write, System.IO.FileShare.None);
-                return content.CopyToAsync(fileStream).ContinueWith(copyTask => { fileStream.Close(); });
+                // The file is closed either way; a failed copy's exception is passed on.
+                return content.CopyToAsync(fileStream).ContinueWith(copyTask => { fileStream.Close(); copyTask.GetAwaiter().GetResult(); });
             }
             catch
             {
@@ -112,7 +113,7 @@ namespace DALSARA.Deployment
         public static bool IsProductInstalled(string productKeyName)
         {
             string uninstallKeyName = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
-            RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(uninstallKeyName, true);
+            RegistryKey rootKey = Registry.LocalMachine.OpenSubKey(uninstallKeyName);
             if (rootKey == null)
                 return false;
 

@@ -75,6 +75,8 @@ namespace DALSARA.Deployment
                                     "";
             // escape '+' characters
             serial = serial.Replace("+", "%2B");
+            // Subscribed once however many files this instance downloads.
+            _webClient.DownloadProgressChanged -= OnDownloadProgressChanged;
             _webClient.DownloadProgressChanged += OnDownloadProgressChanged;
             string uri = "http://apc.example/content.aspx?filename=" + fileName + "&auth_id=" + authId + "&serial=" + serial;
             await _webClient.DownloadFileTaskAsync(new Uri(uri), downloadTarget);

@@ -18,6 +18,7 @@ namespace VelteNix.Installer.Tests
             {
                 string a = temp.Write(Path.Combine("source", "a.txt"), "a");
                 temp.Write(Path.Combine("source", "sub", "b.txt"), "b");
+                Directory.CreateDirectory(temp.Combine("source", "empty"));
                 string folderZip = temp.Combine("zips", "folder.zip");
                 string fileZip = temp.Combine("file.zip");
 

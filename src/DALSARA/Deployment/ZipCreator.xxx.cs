@@ -34,6 +34,10 @@ namespace DALSARA.Deployment
             {
                 foreach (ZipArchiveEntry entry in archive.Entries)
                 {
+                    // Files are written straight into destinationFolder; folder entries have no
+                    // file to write.
+                    if (entry.Name == "")
+                        continue;
                     string destinationFilePath = System.IO.Path.Combine(destinationFolder, entry.Name);
                     entry.ExtractToFile(destinationFilePath, true);
                 }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using VelteNix.CommonConfigurationDocuments;
 using Xunit;
@@ -13,7 +12,6 @@ namespace VelteNix.Installer.Tests
         [Fact]
         public void ProductIsWrittenReadBackAndRemoved()
         {
-            string currentFolder = Environment.CurrentDirectory;
             using (var temp = new TempFolder())
             {
                 string apcFolder = temp.Combine("AirportController");
@@ -32,16 +30,7 @@ namespace VelteNix.Installer.Tests
                 Assert.True(product.AirportControllerConfig.AIGroundHandling);
                 Assert.True(product.AirportControllerConfig.HDTextures);
 
-                try
-                {
-                    // saved relative to the current folder, the one the product's own tools run in
-                    Environment.CurrentDirectory = temp.Path;
-                    read.RemoveProduct("Mega Airport Prague");
-                }
-                finally
-                {
-                    Environment.CurrentDirectory = currentFolder;
-                }
+                read.RemoveProduct("Mega Airport Prague");
                 Assert.Empty(AirportControllerConfiguration.GetAirportControlerInfo(apcFolder).InstalledProducts);
             }
         }

@@ -20,6 +20,11 @@ namespace VelteNix.CommonConfigurationDocuments
         /// generates serialization code each time.
         /// </summary>
         private static readonly XmlSerializer c_serializer = new XmlSerializer(typeof(AirportControllerConfiguration));
+        /// <summary>
+        /// The folder above the AirportController folder the document was read from, where
+        /// RemoveProduct saves it again; null for a document not read from a file.
+        /// </summary>
+        private string m_dalsaraFolder;
         #endregion
         #region class properties
         public string SimulatorType { get; set; }
@@ -52,6 +57,7 @@ namespace VelteNix.CommonConfigurationDocuments
                 // XmlSerializer reports malformed XML as InvalidOperationException. It is rethrown
                 // with the file name and the full inner detail.
                 AirportControllerConfiguration newInstance = (AirportControllerConfiguration)c_serializer.Deserialize(reader);
+                newInstance.m_dalsaraFolder = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetFullPath(fileName)));
                 return newInstance;
             }
             catch (InvalidOperationException em)
@@ -93,7 +99,8 @@ namespace VelteNix.CommonConfigurationDocuments
 
         /// <summary>
         /// Removes at most one entry, the first whose name matches exactly (case-sensitive). It
-        /// then saves through Serialize(null), the relative path, whether or not anything matched.
+        /// then saves back to the apc.cfg it was read from (for a document not read from a file,
+        /// through Serialize(null), the relative path), whether or not anything matched.
         /// </summary>
         public void RemoveProduct(string productName)
         {
@@ -112,7 +119,7 @@ namespace VelteNix.CommonConfigurationDocuments
                     break;
                 }
             }
-            Serialize(null);
+            Serialize(m_dalsaraFolder);
         }
 
         /// <summary>

@@ -285,7 +285,8 @@ namespace VelteNix.CommonConfigurationDocuments
             SimRegistryContainer simulator = GetSimRegistryContainer(simulatorName);
             if (simulator == null)
             {
-                simulator = new SimRegistryContainer();
+                simulator = new SimRegistryContainer { SimulatorName = simulatorName };
+                Simulators.Add(simulator);
             }
             // A container loaded from the registry already has its Key. Only a new one needs the
             // subkey created.

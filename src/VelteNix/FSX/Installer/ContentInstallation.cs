@@ -688,7 +688,7 @@ namespace VelteNix.FSX.Installer
         private bool ExeXmlClean(SimConfiguration simConfig)
         {
             //Load the existing exe.xml document
-            SimLaunchDocument launchDoc = SimLaunchDocument.Deserialize(simConfig.ExeXml.Folder.FullPath);
+            SimLaunchDocument launchDoc = SimLaunchDocument.Deserialize(simConfig.ExeXml.FullName);
 
             //Get the APC addon
             LaunchAddon addOn = launchDoc.GetLaunchAddon("DALSARA.APController");
@@ -704,7 +704,7 @@ namespace VelteNix.FSX.Installer
                 launchDoc.RemoveLaunchAddon(addOn);
 
                 //modified the exe.xml
-                launchDoc.Serialize(simConfig.ExeXml.Folder.FullPath);
+                launchDoc.Serialize(simConfig.ExeXml.FullName);
 
                 return true;
             }

@@ -149,6 +149,8 @@ namespace VelteNix.FSX.Installer
             DisplayStartFolderPath = WpfTextProvider.IsContentBiggerThanTextBox(SceneryFolderPath, txbDalsaraFolder) ? WpfTextProvider.GetShrinkedPath(SceneryFolderPath) : SceneryFolderPath;
 
             UpdateAvailableSize();
+            // The selected folder is a valid path, whatever was typed before.
+            btnNext.Visibility = Visibility.Visible;
 
             PathManuallyEdited = false;
         }
@@ -164,9 +166,10 @@ namespace VelteNix.FSX.Installer
         private void OnFolderTextChanged(object sender, RoutedEventArgs e)
         {
             // Binding updates arrive while the box lacks focus; only edits made with focus count
-            // as typed input.
+            // as typed input. A browse result that arrives then is done with, too.
             if (!FolderSelectorHasFocus)
             {
+                _pathInsertedByCode = false;
                 return;
             }
 
@@ -191,6 +194,8 @@ namespace VelteNix.FSX.Installer
             if (IsPathValid(txbDalsaraFolder.Text))
             {
                 btnNext.Visibility = Visibility.Visible;
+                // The typed path may be on another drive.
+                UpdateAvailableSize();
             }
         }
 

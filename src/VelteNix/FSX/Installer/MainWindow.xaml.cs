@@ -206,6 +206,11 @@ namespace VelteNix.FSX.Installer
                 subdi.Delete(true);
             }
 
+            // Downloads start again when the user comes back to this step, so each round counts
+            // its files from zero.
+            _preInstall.FilesDownloaded = 0;
+            _preInstall.DownloadComplete = false;
+            _preInstall.DownloadInProgress = true;
             foreach (string fileName in fileNames)
             {
                 await _webClient.DownloadContentFileWithProgress(fileName, outputPath, _serialValidator.AuthId, _serialValidator.SerialNumber);

@@ -83,11 +83,11 @@ namespace VelteNix.FSX.Installer
         folderDlg.RootFolder = Environment.SpecialFolder.MyComputer;
       }
 
-      // The dialog result is ignored; a cancelled dialog leaves SelectedPath at the preset folder,
-      // which the check below catches.
-      folderDlg.ShowDialog();
+      // A cancelled dialog keeps the folder as it is.
+      if (folderDlg.ShowDialog() != DialogResult.OK)
+        return;
 
-      // Check if same folder chosen (happens when user clicks browse btn and then chooses Cancel
+      // Check if same folder chosen
       if (folderDlg.SelectedPath.Equals(StartFolder))
         return;
 

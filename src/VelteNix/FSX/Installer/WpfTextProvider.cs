@@ -143,8 +143,8 @@ namespace VelteNix.FSX.Installer
             bool bold = false; // default state 
 
             // Segments alternate between normal and bold, starting with normal. Empty entries are
-            // dropped, so text that begins with [b] starts on a normal segment.
-            foreach (string s in sourceString.Split(c_inlineSeparators, StringSplitOptions.RemoveEmptyEntries))
+            // kept as empty runs, so text that begins with [b] starts on a bold segment.
+            foreach (string s in sourceString.Split(c_inlineSeparators, StringSplitOptions.None))
             {
                 Run run = new Run(s);
 

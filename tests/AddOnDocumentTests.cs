@@ -9,7 +9,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 5: exe.xml / dll.xml / add-on.xml documents.
+    /// exe.xml / dll.xml / add-on.xml documents.
     /// </summary>
     public class AddOnDocumentTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 7: apc.cfg and the product options stored in it.
+    /// apc.cfg and the product options stored in it.
     /// </summary>
     public class ApcConfigurationTests
     {

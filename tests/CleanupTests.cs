@@ -7,7 +7,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 4: removing the product from the sim's files, and finding it there first.
+    /// Removing the product from the sim's files, and finding it there first.
     /// </summary>
     public class CleanupTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 6: add-on entry checks over the items of a document collection.
+    /// Add-on entry checks over the items of a document collection.
     /// </summary>
     public class EntryCheckTests
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 3: INI config editing through IniFile, value arrays, scenery.cfg areas and
+    /// INI config editing through IniFile, value arrays, scenery.cfg areas and
     /// simobjects.cfg entries.
     /// </summary>
     public class IniFileTests

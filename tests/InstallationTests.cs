@@ -12,7 +12,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Jobs 16, 17 and 18: the install folder's disk space, the installation's steps as
+    /// The install folder's disk space, the installation's steps as
     /// Installation.OnDoWork runs them, and the file stamps of installed products.
     /// </summary>
     public class InstallationTests

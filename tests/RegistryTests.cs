@@ -8,7 +8,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 8: the product's registry records and its uninstall entry.
+    /// The product's registry records and its uninstall entry.
     /// </summary>
     public class RegistryTests
     {

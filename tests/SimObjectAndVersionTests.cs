@@ -7,7 +7,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 11: reading an aircraft.cfg; job 12: versions.
+    /// Reading an aircraft.cfg, and versions.
     /// </summary>
     public class SimObjectAndVersionTests
     {

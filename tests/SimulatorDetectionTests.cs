@@ -8,7 +8,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Jobs 1 and 2: simulator detection and its diagnostic report.
+    /// Simulator detection and its diagnostic report.
     /// </summary>
     public class SimulatorDetectionTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 14: every text the installer looks up exists in each of its languages.
+    /// Every text the installer looks up exists in each of its languages.
     /// </summary>
     public class StringResourceTests
     {

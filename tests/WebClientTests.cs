@@ -12,7 +12,7 @@ using WebClient = DALSARA.Deployment.WebClient;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 10: the web client against the stand-in of the vendor's server, reached through the
+    /// The web client against the stand-in of the vendor's server, reached through the
     /// http_proxy setting.
     /// </summary>
     public class WebClientTests

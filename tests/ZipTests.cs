@@ -7,7 +7,7 @@ using Xunit;
 namespace VelteNix.Installer.Tests
 {
     /// <summary>
-    /// Job 9: zips.
+    /// Zips.
     /// </summary>
     public class ZipTests
     {

@@ -22,7 +22,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         {
             FileInfo fileInfo = new FileInfo(fileName);
             if (!fileInfo.Exists)
-                return (AddOnConfigurationDocument)null;
+                return null;
             AddOnConfigurationDocument configurationDocument = new AddOnConfigurationDocument();
             // On failure FileName and FullName hold the full path, so callers can still report
             // which file was bad.
@@ -31,7 +31,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             configurationDocument.Folder = folder;
             try
             {
-                if (!(SimBaseDocument.Deserialize((XmlSerializer)AddOnConfigurationDocument.c_serializer, fileName) is AddOnConfigurationDocument configurationDocument1))
+                if (!(SimBaseDocument.Deserialize(AddOnConfigurationDocument.c_serializer, fileName) is AddOnConfigurationDocument configurationDocument1))
                     return configurationDocument;
                 configurationDocument1.FullName = fileName;
                 configurationDocument1.Folder = folder;
@@ -52,7 +52,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             // file.
             namespaces.Add("", "");
             StreamWriter streamWriter = new StreamWriter(fileName);
-            AddOnConfigurationDocument.c_serializer.Serialize((TextWriter)streamWriter, (object)this, namespaces);
+            AddOnConfigurationDocument.c_serializer.Serialize(streamWriter, this, namespaces);
             streamWriter.Close();
         }
         public LaunchAddon GetLaunchAddon(string name)
@@ -64,7 +64,7 @@ namespace DALSARA.Deployment.ConfigurationDocuments
                 if (addon.Name.Equals(name))
                     return addon;
             }
-            return (LaunchAddon)null;
+            return null;
         }
         public void RemoveLaunchAddon(LaunchAddon addon) { this.Addons.Remove(addon); }
     }

@@ -32,7 +32,7 @@ namespace DALSARA.Deployment.SimConfigurations
             {
                 // Unknown is the unset default, so the state is worked out on first read and
                 // cached in _state; later changes to folders or files are not picked up.
-                if (!this._state.Equals((Enum)SimConfigurationState.Unknown))
+                if (!this._state.Equals(SimConfigurationState.Unknown))
                     return this._state;
                 return this.GetConfigurationState();
             }
@@ -48,7 +48,7 @@ namespace DALSARA.Deployment.SimConfigurations
                 return false;
             }
         }
-        public bool IsValid { get { return this.State.Equals((Enum)SimConfigurationState.Valid); } }
+        public bool IsValid { get { return this.State.Equals(SimConfigurationState.Valid); } }
         public bool IsSteamEdition { get; set; }
         public SimulatorType SimType { get; set; }
         public string SimInstallationFolder { get; protected set; }
@@ -131,7 +131,7 @@ namespace DALSARA.Deployment.SimConfigurations
                 // The first document found wins; the collection must already be filled by
                 // FindConfigurationFiles, or this throws.
                 if (this.ExeXmlCollection.Count < 1)
-                    return (AddOnConfigurationDocument)null;
+                    return null;
                 return this.ExeXmlCollection[0];
             }
         }
@@ -140,7 +140,7 @@ namespace DALSARA.Deployment.SimConfigurations
             get
             {
                 if (this.DllXmlCollection.Count < 1)
-                    return (AddOnConfigurationDocument)null;
+                    return null;
                 return this.DllXmlCollection[0];
             }
         }
@@ -152,7 +152,7 @@ namespace DALSARA.Deployment.SimConfigurations
             get
             {
                 if (this.SimConfigFileCollection.Count < 1)
-                    return (SimConfigurationDocument)null;
+                    return null;
                 return this.SimConfigFileCollection[0];
             }
         }
@@ -161,7 +161,7 @@ namespace DALSARA.Deployment.SimConfigurations
             get
             {
                 if (this.SceneryConfigFileCollection.Count < 1)
-                    return (SceneryConfigurationDocument)null;
+                    return null;
                 return this.SceneryConfigFileCollection[0];
             }
         }
@@ -170,7 +170,7 @@ namespace DALSARA.Deployment.SimConfigurations
             get
             {
                 if (this.SimobjectsConfigFileCollection.Count < 1)
-                    return (SimObjectsConfigurationDocument)null;
+                    return null;
                 return this.SimobjectsConfigFileCollection[0];
             }
         }
@@ -228,23 +228,23 @@ namespace DALSARA.Deployment.SimConfigurations
             switch (this.State)
             {
                 case SimConfigurationState.RegistryOnly:
-                    return string.Format("'{0}' simulator configuration is not valid; only registry records persisted.", (object)this.SimType);
+                    return string.Format("'{0}' simulator configuration is not valid; only registry records persisted.", this.SimType);
                 case SimConfigurationState.FragmentsOnly:
-                    return string.Format("'{0}' simulator is present but configuration is not valid.", (object)this.SimType);
+                    return string.Format("'{0}' simulator is present but configuration is not valid.", this.SimType);
                 case SimConfigurationState.Valid:
-                    return string.Format("'{0}' simulator is present and its configuration is valid.", (object)this.SimType);
+                    return string.Format("'{0}' simulator is present and its configuration is valid.", this.SimType);
                 default:
-                    return string.Format("'{0}' simulator is not present.", (object)this.SimType);
+                    return string.Format("'{0}' simulator is not present.", this.SimType);
             }
         }
         public ConfigFolder GetConfigFolder(ConfigFolderType type)
         {
             foreach (ConfigFolder configurationFolder in this.ConfigurationFolders)
             {
-                if (configurationFolder.Type.Equals((Enum)type))
+                if (configurationFolder.Type.Equals(type))
                     return configurationFolder;
             }
-            return (ConfigFolder)null;
+            return null;
         }
         public override string ToString()
         {
@@ -264,7 +264,7 @@ namespace DALSARA.Deployment.SimConfigurations
             {
                 stringBuilder.AppendLine("Configuration folders are:");
                 foreach (ConfigFolder configurationFolder in this.ConfigurationFolders)
-                    stringBuilder.AppendLine(string.Format("[{0}]: {1}", (object)configurationFolder.Type, (object)configurationFolder.FullPath));
+                    stringBuilder.AppendLine(string.Format("[{0}]: {1}", configurationFolder.Type, configurationFolder.FullPath));
                 stringBuilder.AppendLine();
             }
             this.SimConfigFileCollection.AddListToReport(stringBuilder, "Simulator Configuration files are:");
@@ -442,7 +442,7 @@ namespace DALSARA.Deployment.SimConfigurations
                     foreach (LaunchAddon launchAddon in configurationDocument.Addons)
                     {
                         launchAddon.Type = type;
-                        documentCollection.Items.Add((IDocumentItem)launchAddon);
+                        documentCollection.Items.Add(launchAddon);
                     }
                 }
             }
@@ -453,10 +453,10 @@ namespace DALSARA.Deployment.SimConfigurations
           string docName)
         {
             if (string.IsNullOrWhiteSpace(folder.FullPath) || string.IsNullOrWhiteSpace(docName))
-                return (AddOnConfigurationDocument)null;
+                return null;
             FileInfo fileInfo = new FileInfo(Path.Combine(folder.FullPath, docName));
             if (!fileInfo.Exists)
-                return (AddOnConfigurationDocument)null;
+                return null;
             return AddOnConfigurationDocument.Deserialize(fileInfo.FullName, folder);
         }
         private void FindSceneryConfigFiles()
@@ -473,7 +473,7 @@ namespace DALSARA.Deployment.SimConfigurations
                         // Records which folder each section came from, so the report can point at
                         // where an entry lives.
                         scenerySection.FolderOfOrigin = configurationFolder;
-                        this.SceneryConfigFileCollection.Items.Add((IDocumentItem)scenerySection);
+                        this.SceneryConfigFileCollection.Items.Add(scenerySection);
                     }
                 }
             }
@@ -492,7 +492,7 @@ namespace DALSARA.Deployment.SimConfigurations
                     foreach (SimObjectsPathSection section in configurationDocument.Sections)
                     {
                         section.FolderOfOrigin = configurationFolder;
-                        this.SimobjectsConfigFileCollection.Items.Add((IDocumentItem)section);
+                        this.SimobjectsConfigFileCollection.Items.Add(section);
                     }
                 }
             }
@@ -508,7 +508,7 @@ namespace DALSARA.Deployment.SimConfigurations
             {
                 FileInfo[] files1 = directory.GetFiles("aircraft.cfg");
                 FileInfo[] files2 = directory.GetFiles("sim.cfg");
-                SimObject simObject = (SimObject)null;
+                SimObject simObject = null;
                 // aircraft.cfg takes priority over sim.cfg; folders with neither are skipped.
                 if (files1.Length != 0)
                     simObject = new SimObject(files1[0].FullName);
@@ -530,7 +530,7 @@ namespace DALSARA.Deployment.SimConfigurations
                 if (str.Equals(searchTerm))
                     return str;
             }
-            return (string)null;
+            return null;
         }
         public string GetProductFolderPathFromSceneryCfg(string dalsaraFolderPath, string productName)
         {
@@ -543,7 +543,7 @@ namespace DALSARA.Deployment.SimConfigurations
                 if (section.Title.Equals(productName))
                     return section.Local;
             }
-            return (string)null;
+            return null;
         }
         private string GetAssemblyVersion(string fullPath)
         {

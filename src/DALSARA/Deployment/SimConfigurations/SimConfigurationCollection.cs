@@ -23,26 +23,26 @@ namespace DALSARA.Deployment.SimConfigurations
         {
             // The registered product name is this prefix plus the simulator's display name.
             string name = "Mega Airport Prague for ";
-            this.FsxConfig = (FsxStyleConfig)new FSXconfig();
+            this.FsxConfig = new FSXconfig();
             if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.FsxConfig.DisplayName))
-                this.FsxConfig = (FsxStyleConfig)null;
-            this.FsxSEConfig = (FsxStyleConfig)new FSXSEconfig();
+                this.FsxConfig = null;
+            this.FsxSEConfig = new FSXSEconfig();
             if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.FsxSEConfig.DisplayName))
-                this.FsxSEConfig = (FsxStyleConfig)null;
+                this.FsxSEConfig = null;
             // When FSX and FSX SE are both valid and point to the same install folder, the SE
             // entry is marked suppressed so it is not handled twice.
             if (this.FsxConfig != null && this.FsxSEConfig != null && (this.FsxConfig.IsValid && this.FsxSEConfig.IsValid) && this.FsxConfig.SimInstallationFolder.Equals(this.FsxSEConfig.SimInstallationFolder))
                 this.FsxSEConfig.SetSuppressed();
             this.P3dv3Config = new P3Dv3config();
             if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.P3dv3Config.DisplayName))
-                this.P3dv3Config = (P3Dv3config)null;
+                this.P3dv3Config = null;
             this.P3dv4Config = new P3Dv4config();
             if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.P3dv4Config.DisplayName))
-                this.P3dv4Config = (P3Dv4config)null;
+                this.P3dv4Config = null;
             this.P3dv5Config = new P3Dv5config();
             if (!checkInstalledProduct || RegistryOperations.IsProductInstalled(name + this.P3dv5Config.DisplayName))
                 return;
-            this.P3dv5Config = (P3Dv5config)null;
+            this.P3dv5Config = null;
         }
         public SimulatorType GetSimulatorType(string simDisplayName)
         {
@@ -72,28 +72,28 @@ namespace DALSARA.Deployment.SimConfigurations
                 // v3, v4, v5, or null if none is valid.
                 case SimulatorType.UNKNOWN:
                     if (this.FsxConfig != null && this.FsxConfig.IsValid)
-                        return (SimConfiguration)this.FsxConfig;
+                        return this.FsxConfig;
                     if (this.FsxSEConfig != null && this.FsxSEConfig.IsValid)
-                        return (SimConfiguration)this.FsxSEConfig;
+                        return this.FsxSEConfig;
                     if (this.P3dv3Config != null && this.P3dv3Config.IsValid)
-                        return (SimConfiguration)this.P3dv3Config;
+                        return this.P3dv3Config;
                     if (this.P3dv4Config != null && this.P3dv4Config.IsValid)
-                        return (SimConfiguration)this.P3dv4Config;
+                        return this.P3dv4Config;
                     if (this.P3dv5Config != null && this.P3dv5Config.IsValid)
-                        return (SimConfiguration)this.P3dv5Config;
+                        return this.P3dv5Config;
                     break;
                 case SimulatorType.FSX:
-                    return (SimConfiguration)this.FsxConfig;
+                    return this.FsxConfig;
                 case SimulatorType.FSX_SE:
-                    return (SimConfiguration)this.FsxSEConfig;
+                    return this.FsxSEConfig;
                 case SimulatorType.P3Dv3:
-                    return (SimConfiguration)this.P3dv3Config;
+                    return this.P3dv3Config;
                 case SimulatorType.P3Dv4:
-                    return (SimConfiguration)this.P3dv4Config;
+                    return this.P3dv4Config;
                 case SimulatorType.P3Dv5:
-                    return (SimConfiguration)this.P3dv5Config;
+                    return this.P3dv5Config;
             }
-            return (SimConfiguration)null;
+            return null;
         }
         /// <summary>
         /// Compares install folders case-insensitively but exactly, so a trailing separator
@@ -103,16 +103,16 @@ namespace DALSARA.Deployment.SimConfigurations
         {
             string lower = path.ToLower();
             if (this.FsxConfig != null && this.FsxConfig.IsValid && this.FsxConfig.SimInstallationFolder.ToLower().Equals(lower))
-                return (SimConfiguration)this.FsxConfig;
+                return this.FsxConfig;
             if (this.FsxSEConfig != null && this.FsxSEConfig.IsValid && this.FsxSEConfig.SimInstallationFolder.ToLower().Equals(lower))
-                return (SimConfiguration)this.FsxSEConfig;
+                return this.FsxSEConfig;
             if (this.P3dv3Config != null && this.P3dv3Config.IsValid && this.P3dv3Config.SimInstallationFolder.ToLower().Equals(lower))
-                return (SimConfiguration)this.P3dv3Config;
+                return this.P3dv3Config;
             if (this.P3dv4Config != null && this.P3dv4Config.IsValid && this.P3dv4Config.SimInstallationFolder.ToLower().Equals(lower))
-                return (SimConfiguration)this.P3dv4Config;
+                return this.P3dv4Config;
             if (this.P3dv5Config != null && this.P3dv5Config.IsValid && this.P3dv5Config.SimInstallationFolder.ToLower().Equals(lower))
-                return (SimConfiguration)this.P3dv5Config;
-            return (SimConfiguration)null;
+                return this.P3dv5Config;
+            return null;
         }
         /// <summary>
         /// Overwrites the report file on each run, then opens it in the default viewer. Throws if

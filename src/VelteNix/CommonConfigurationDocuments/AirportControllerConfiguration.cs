@@ -266,8 +266,8 @@ namespace VelteNix.CommonConfigurationDocuments
         private bool m_animPublicArea;
         private bool m_hdTextures;
         private bool _dynamicLights;
-        private double m_minLift;
-        private double m_liftCoef;
+        private double m_groundPolyCoef1;
+        private double m_groundPolyCoef2;
         private string m_airportFacilityCustomization;
         #endregion
         #region class properties
@@ -403,14 +403,14 @@ namespace VelteNix.CommonConfigurationDocuments
         [XmlIgnore]
         public double GroundPolyCoef1
         {
-            get { return m_minLift; }
+            get { return m_groundPolyCoef1; }
             set
             {
-                if (value.Equals(m_minLift))
+                if (value.Equals(m_groundPolyCoef1))
                 {
                     return;
                 }
-                m_minLift = value;
+                m_groundPolyCoef1 = value;
                 OnPropertyChanged();
             }
         }
@@ -418,14 +418,14 @@ namespace VelteNix.CommonConfigurationDocuments
         [XmlIgnore]
         public double GroundPolyCoef2
         {
-            get { return m_liftCoef; }
+            get { return m_groundPolyCoef2; }
             set
             {
-                if (value.Equals(m_liftCoef))
+                if (value.Equals(m_groundPolyCoef2))
                 {
                     return;
                 }
-                m_liftCoef = value;
+                m_groundPolyCoef2 = value;
                 OnPropertyChanged();
             }
         }

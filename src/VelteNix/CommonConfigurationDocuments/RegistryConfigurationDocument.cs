@@ -375,10 +375,10 @@ namespace VelteNix.CommonConfigurationDocuments
             {
                 AirportControllerFolderPath = apcObj.ToString();
             }
-            object objCfgObj = key.GetValue("SimObjectsCfgFolderPath");
-            if (objCfgObj != null)
+            object simObjectsCfgObj = key.GetValue("SimObjectsCfgFolderPath");
+            if (simObjectsCfgObj != null)
             {
-                SimObjectsCfgFolderPath = objCfgObj.ToString();
+                SimObjectsCfgFolderPath = simObjectsCfgObj.ToString();
             }
             object loggingModeObj = key.GetValue("LoggingMode");
             if (loggingModeObj != null)

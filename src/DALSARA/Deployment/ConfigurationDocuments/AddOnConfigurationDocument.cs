@@ -31,14 +31,14 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             configurationDocument.Folder = folder;
             try
             {
-                if (!(SimBaseDocument.Deserialize(AddOnConfigurationDocument.c_serializer, fileName) is AddOnConfigurationDocument configurationDocument1))
+                if (!(SimBaseDocument.Deserialize(AddOnConfigurationDocument.c_serializer, fileName) is AddOnConfigurationDocument loadedDocument))
                     return configurationDocument;
-                configurationDocument1.FullName = fileName;
-                configurationDocument1.Folder = folder;
-                foreach (LaunchAddon addon in configurationDocument1.Addons)
+                loadedDocument.FullName = fileName;
+                loadedDocument.Folder = folder;
+                foreach (LaunchAddon addon in loadedDocument.Addons)
                     addon.FolderOfOrigin = folder;
-                configurationDocument1.IsValid = true;
-                configurationDocument = configurationDocument1;
+                loadedDocument.IsValid = true;
+                configurationDocument = loadedDocument;
             }
             catch
             {

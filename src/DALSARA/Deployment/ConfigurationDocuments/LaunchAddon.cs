@@ -165,10 +165,10 @@ namespace DALSARA.Deployment.ConfigurationDocuments
             // file.
             if (string.IsNullOrWhiteSpace(Path))
                 return false;
-            string path2 = System.IO.Path.Combine(exeXmlFolder, Path);
+            string pathInExeXmlFolder = System.IO.Path.Combine(exeXmlFolder, Path);
             FileInfo launchPath = new FileInfo(Path);
-            FileInfo launchPath2 = new FileInfo(path2);
-            return launchPath.Exists || launchPath2.Exists;
+            FileInfo launchPathInExeXmlFolder = new FileInfo(pathInExeXmlFolder);
+            return launchPath.Exists || launchPathInExeXmlFolder.Exists;
         }
 
         /// <summary>

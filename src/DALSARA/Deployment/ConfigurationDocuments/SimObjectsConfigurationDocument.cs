@@ -37,10 +37,10 @@ namespace DALSARA.Deployment.ConfigurationDocuments
                     // "Entry.<digits>" is included.
                     if (Regex.IsMatch(entry, @"Entry\.\d+"))
                     {
-                        SimObjectsPathSection sceneryEntry = new SimObjectsPathSection(simFolder, m_iniFile, entry);
-                        if (sceneryEntry.SectionIndex > MaxIndex)
-                            MaxIndex = sceneryEntry.SectionIndex;
-                        pathSections.Add(sceneryEntry);
+                        SimObjectsPathSection pathSection = new SimObjectsPathSection(simFolder, m_iniFile, entry);
+                        if (pathSection.SectionIndex > MaxIndex)
+                            MaxIndex = pathSection.SectionIndex;
+                        pathSections.Add(pathSection);
                     }
                 }
                 Sections = pathSections.ToArray();
@@ -66,19 +66,19 @@ namespace DALSARA.Deployment.ConfigurationDocuments
         {
             // The path match is exact and case-sensitive, so a path that differs only in letter
             // case adds a second entry.
-            SimObjectsPathSection section = GetScenerySection(path);
+            SimObjectsPathSection section = GetPathSection(path);
             if (section != null)
                 return;
             // MaxIndex is raised before the write, so repeated calls in one instance get new
             // indices.
             // Entries are written without zero padding, for example "Entry.7".
             MaxIndex++;
-            string sectionIndex = $"Entry.{MaxIndex }" ;
-            m_iniFile.WriteValue(sectionIndex, "Path", path);
-            Sections = Sections.Concat(new[] { new SimObjectsPathSection(m_simFolder, m_iniFile, sectionIndex) }).ToArray();
+            string sectionName = $"Entry.{MaxIndex }" ;
+            m_iniFile.WriteValue(sectionName, "Path", path);
+            Sections = Sections.Concat(new[] { new SimObjectsPathSection(m_simFolder, m_iniFile, sectionName) }).ToArray();
         }
 
-        private SimObjectsPathSection GetScenerySection(string path)
+        private SimObjectsPathSection GetPathSection(string path)
         {
             foreach (SimObjectsPathSection item in Sections)
             {

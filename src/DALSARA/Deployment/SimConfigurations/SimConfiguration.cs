@@ -203,23 +203,23 @@ namespace DALSARA.Deployment.SimConfigurations
         /// </summary>
         public SimConfigurationState GetConfigurationState()
         {
-            bool flag1 = !string.IsNullOrWhiteSpace(this.SimInstallationFolder);
-            bool flag2 = this.ConfigurationFolders.Count > 0;
-            bool isValid1 = this.SimConfigFileCollection.IsValid;
-            bool isValid2 = this.SceneryConfigFileCollection.IsValid;
-            bool isValid3 = this.SimobjectsConfigFileCollection.IsValid;
-            bool flag3 = this.SimType == SimulatorType.P3Dv3 || this.SimType == SimulatorType.P3Dv4 || this.SimType == SimulatorType.P3Dv5;
+            bool hasInstallFolder = !string.IsNullOrWhiteSpace(this.SimInstallationFolder);
+            bool hasConfigFolders = this.ConfigurationFolders.Count > 0;
+            bool simConfigValid = this.SimConfigFileCollection.IsValid;
+            bool sceneryConfigValid = this.SceneryConfigFileCollection.IsValid;
+            bool simobjectsConfigValid = this.SimobjectsConfigFileCollection.IsValid;
+            bool isP3d = this.SimType == SimulatorType.P3Dv3 || this.SimType == SimulatorType.P3Dv4 || this.SimType == SimulatorType.P3Dv5;
             // Non-short-circuit OR, so all three collections must be non-null even when an earlier
             // flag is already true.
-            bool flag4 = flag2 | isValid1 | isValid2;
-            if (flag3)
-                flag4 |= isValid3;
+            bool hasFragments = hasConfigFolders | simConfigValid | sceneryConfigValid;
+            if (isP3d)
+                hasFragments |= simobjectsConfigValid;
             this._state = SimConfigurationState.NotPresent;
-            if (flag1 & flag4)
+            if (hasInstallFolder & hasFragments)
                 this._state = SimConfigurationState.Valid;
-            else if (flag1)
+            else if (hasInstallFolder)
                 this._state = SimConfigurationState.RegistryOnly;
-            else if (flag4)
+            else if (hasFragments)
                 this._state = SimConfigurationState.FragmentsOnly;
             return this._state;
         }
@@ -282,19 +282,19 @@ namespace DALSARA.Deployment.SimConfigurations
         {
             IniFile iniFile = new IniFile(this.SimCfgPath);
             ValueArray valueArray = iniFile.GetValueArray("Main", "SimObjectPaths");
-            bool flag1 = valueArray.RemoveValue(Path.Combine(dalsaraFolderPath, "AirportController", "CommonResources", "Simobjects"));
-            bool flag2 = valueArray.RemoveValue(Path.Combine(sceneryFolderPath, "Simobjects"));
+            bool commonPathRemoved = valueArray.RemoveValue(Path.Combine(dalsaraFolderPath, "AirportController", "CommonResources", "Simobjects"));
+            bool sceneryPathRemoved = valueArray.RemoveValue(Path.Combine(sceneryFolderPath, "Simobjects"));
             // Bitwise AND so the second removal still runs after the first one fails.
-            return flag1 & flag2;
+            return commonPathRemoved & sceneryPathRemoved;
         }
         public bool CleanSimobjectsCfg(bool removingCompleteApc)
         {
             SimObjectPathSectionCollection pathSectionCollection = new IniFile(this.SimObjectsCfgFile.FullName).GetSimObjectPathSections();
-            bool flag1 = pathSectionCollection.RemovePathSection("Mega Airport Prague Simobjects");
+            bool productSectionRemoved = pathSectionCollection.RemovePathSection("Mega Airport Prague Simobjects");
             // The shared APC section is removed only when the whole controller is going away,
             // since other products may use it.
-            bool flag2 = removingCompleteApc ? pathSectionCollection.RemovePathSection("APC Common Simobjects") : true;
-            return flag1 & flag2;
+            bool apcSectionRemoved = removingCompleteApc ? pathSectionCollection.RemovePathSection("APC Common Simobjects") : true;
+            return productSectionRemoved & apcSectionRemoved;
         }
         public bool CleanSceneryCfg(string productName)
         {
@@ -333,10 +333,10 @@ namespace DALSARA.Deployment.SimConfigurations
                 return;
             // SetupPath is tried first, then install_path; with neither, the folder becomes null
             // or empty. The cast throws if the value is not a string.
-            string str = (string)registryKey.GetValue("SetupPath");
-            if (string.IsNullOrWhiteSpace(str))
-                str = (string)registryKey.GetValue("install_path");
-            this.SimInstallationFolder = str;
+            string installFolder = (string)registryKey.GetValue("SetupPath");
+            if (string.IsNullOrWhiteSpace(installFolder))
+                installFolder = (string)registryKey.GetValue("install_path");
+            this.SimInstallationFolder = installFolder;
         }
         protected void SetExeVersion(string cfgFileName)
         {
@@ -506,14 +506,14 @@ namespace DALSARA.Deployment.SimConfigurations
             DirectoryInfo directoryInfo = new DirectoryInfo(section.AbsolutePath);
             foreach (DirectoryInfo directory in directoryInfo.GetDirectories())
             {
-                FileInfo[] files1 = directory.GetFiles("aircraft.cfg");
-                FileInfo[] files2 = directory.GetFiles("sim.cfg");
+                FileInfo[] aircraftCfgFiles = directory.GetFiles("aircraft.cfg");
+                FileInfo[] simCfgFiles = directory.GetFiles("sim.cfg");
                 SimObject simObject = null;
                 // aircraft.cfg takes priority over sim.cfg; folders with neither are skipped.
-                if (files1.Length != 0)
-                    simObject = new SimObject(files1[0].FullName);
-                else if (files2.Length != 0)
-                    simObject = new SimObject(files2[0].FullName);
+                if (aircraftCfgFiles.Length != 0)
+                    simObject = new SimObject(aircraftCfgFiles[0].FullName);
+                else if (simCfgFiles.Length != 0)
+                    simObject = new SimObject(simCfgFiles[0].FullName);
                 if (simObject != null)
                     this.SimObjects.Add(simObject);
             }
@@ -525,10 +525,10 @@ namespace DALSARA.Deployment.SimConfigurations
             ValueArray valueArray = iniFile.GetValueArray("Main", "SimObjectPaths");
             // Matches the common simobjects path exactly, case included; productName is not used.
             string searchTerm = Path.Combine(dalsaraFolderPath, "AirportController", "CommonResources", "Simobjects");
-            foreach (string str in valueArray.Values)
+            foreach (string simObjectPath in valueArray.Values)
             {
-                if (str.Equals(searchTerm))
-                    return str;
+                if (simObjectPath.Equals(searchTerm))
+                    return simObjectPath;
             }
             return null;
         }

@@ -22,25 +22,25 @@ namespace DALSARA.Deployment.SimConfigurations
         public SimConfigurationCollection(bool checkInstalledProduct)
         {
             // The registered product name is this prefix plus the simulator's display name.
-            string name = "Mega Airport Prague for ";
+            string productNamePrefix = "Mega Airport Prague for ";
             this.FsxConfig = new FSXconfig();
-            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.FsxConfig.DisplayName))
+            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(productNamePrefix + this.FsxConfig.DisplayName))
                 this.FsxConfig = null;
             this.FsxSEConfig = new FSXSEconfig();
-            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.FsxSEConfig.DisplayName))
+            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(productNamePrefix + this.FsxSEConfig.DisplayName))
                 this.FsxSEConfig = null;
             // When FSX and FSX SE are both valid and point to the same install folder, the SE
             // entry is marked suppressed so it is not handled twice.
             if (this.FsxConfig != null && this.FsxSEConfig != null && (this.FsxConfig.IsValid && this.FsxSEConfig.IsValid) && this.FsxConfig.SimInstallationFolder.Equals(this.FsxSEConfig.SimInstallationFolder))
                 this.FsxSEConfig.SetSuppressed();
             this.P3dv3Config = new P3Dv3config();
-            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.P3dv3Config.DisplayName))
+            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(productNamePrefix + this.P3dv3Config.DisplayName))
                 this.P3dv3Config = null;
             this.P3dv4Config = new P3Dv4config();
-            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(name + this.P3dv4Config.DisplayName))
+            if (checkInstalledProduct && !RegistryOperations.IsProductInstalled(productNamePrefix + this.P3dv4Config.DisplayName))
                 this.P3dv4Config = null;
             this.P3dv5Config = new P3Dv5config();
-            if (!checkInstalledProduct || RegistryOperations.IsProductInstalled(name + this.P3dv5Config.DisplayName))
+            if (!checkInstalledProduct || RegistryOperations.IsProductInstalled(productNamePrefix + this.P3dv5Config.DisplayName))
                 return;
             this.P3dv5Config = null;
         }

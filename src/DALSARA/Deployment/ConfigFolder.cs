@@ -32,8 +32,7 @@ namespace DALSARA.Deployment
             var realPath = GetRealPath(GetAppropriateSpecialFolder(type), relativePath);
             if (string.IsNullOrWhiteSpace(realPath))
                 return null;
-            var folder = new ConfigFolder { Type = type, FullPath = realPath};
-            return folder;
+            return new ConfigFolder { Type = type, FullPath = realPath};
         }
 
         private static string GetRealPath(Environment.SpecialFolder specialFolder, string relativePath)

@@ -89,8 +89,7 @@ namespace DALSARA.Deployment
 
         private Version GetExecutingAssemblyVersion()
         {
-            var version = Assembly.GetExecutingAssembly().GetName().Version;
-            return version;
+            return Assembly.GetExecutingAssembly().GetName().Version;
         }
     }
 }

@@ -356,9 +356,7 @@ namespace VelteNix.FSX.Installer
     {
       string apcDllPath = Path.Combine(apcFolderPath, "APController.exe");
       System.Reflection.Assembly apcAssembly = System.Reflection.Assembly.LoadFile(apcDllPath);
-      Version assemblyVersion = apcAssembly.GetName().Version;
-      
-      return assemblyVersion;
+      return apcAssembly.GetName().Version;
     }
 
   }

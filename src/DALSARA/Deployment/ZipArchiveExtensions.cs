@@ -21,12 +21,11 @@ namespace DALSARA.Deployment
                 string completeFileName = System.IO.Path.GetFullPath(System.IO.Path.Combine(destinationPath, file.FullName));
                 if (!completeFileName.StartsWith(destinationPath, StringComparison.OrdinalIgnoreCase))
                     throw new IOException($"Entry {file.FullName} is outside the target directory.");
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(completeFileName));
                 if (file.Name == "")
                 {// Assuming Empty for Directory
-                    Directory.CreateDirectory(System.IO.Path.GetDirectoryName(completeFileName));
                     continue;
                 }
-                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(completeFileName));
                 file.ExtractToFile(completeFileName, true);
             }
         }
